@@ -30,9 +30,11 @@ public partial class ActionParametersList
         }
         
         Items ??= new Dictionary<string, string>();
-        // Add throws on a duplicate key; the key field shows an error for that case but only the
-        // form validation can block it.
-        Items.Add(newElementKey, newElementValue);
+        // A key already in the list is not added; the key field shows an error for that case.
+        if (!Items.TryAdd(newElementKey, newElementValue))
+        {
+            return;
+        }
         
         StateHasChanged();
         

@@ -127,11 +127,9 @@ public partial class CustomOperationDialog
 
 	private async Task<IEnumerable<UserRole>> LoadRolesByIds(IEnumerable<string> ids)
 	{
-		// Resolves the stored role identifiers for display. The limit of 10 means more than ten
-		// selected ids are not all loaded.
+		// Resolves the stored role identifiers for display, all of them.
 		var query    = Core.Models.Technical.Query.QueryObject.CreateNew()
-												.AddFilter(nameof(UserRole.Identifier)   , ids,Core.Models.Technical.Query.FilterType.In)
-												.AddLimit(10);
+												.AddFilter(nameof(UserRole.Identifier)   , ids,Core.Models.Technical.Query.FilterType.In);
 		return await roleService.Get(query);
 	}
 
@@ -149,8 +147,7 @@ public partial class CustomOperationDialog
 	private async Task<IEnumerable<UserRelationshipType>> LoadRelationshipTypeByIds(IEnumerable<int> ids)
 	{
 		var query    = Core.Models.Technical.Query.QueryObject.CreateNew()
-												.AddFilter(nameof(UserRelationshipType.EntryId)   , ids,Core.Models.Technical.Query.FilterType.In)
-												.AddLimit(10);
+												.AddFilter(nameof(UserRelationshipType.EntryId)   , ids,Core.Models.Technical.Query.FilterType.In);
 		return await relationshipTypeService.Get(query);
 	}
 

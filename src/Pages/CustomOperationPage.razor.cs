@@ -82,11 +82,10 @@ public partial class CustomOperationPage : UiElement
             
             if (operation.UiActionParameters is not null)
             {
-                // The indexer throws KeyNotFoundException if any of the three keys is absent, so a
-                // parameter dictionary must hold Url, UrlParams and Delay together.
-                url = operation.UiActionParameters[URL_KEY];
-                urlParams = operation.UiActionParameters[URL_PARAMETERS_KEY];
-                delayString = operation.UiActionParameters[URL_DELAY_KEY];
+                // A key that is absent reads as empty.
+                url = operation.UiActionParameters.GetValueOrDefault(URL_KEY, string.Empty);
+                urlParams = operation.UiActionParameters.GetValueOrDefault(URL_PARAMETERS_KEY, string.Empty);
+                delayString = operation.UiActionParameters.GetValueOrDefault(URL_DELAY_KEY, string.Empty);
             }
             
             // Delay is in seconds: "3" waits 3000 ms. A missing or non-numeric value skips the
