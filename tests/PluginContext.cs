@@ -1,4 +1,5 @@
 using System.Security.Claims;
+using AngleSharp.Dom;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Configuration;
@@ -14,6 +15,8 @@ using Velranex.CustomOperation.Models.UI;
 using Velranex.CustomOperation.Services;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Velranex.CustomOperation.Tests;
 
 /// <summary>The services as the example host joins them, over its appsettings.json, signed in as its user.</summary>
@@ -21,16 +24,17 @@ public abstract class PluginContext : BunitContext, IAsyncLifetime
 {
     protected readonly List<string> Log = new();
 
-    protected PluginContext(CustomOperationUiSettingsModel? uiSettings = null)
+    /// <summary>The signed-in user's UI settings, keyed by plug-in name, as the host registers them.</summary>
+    protected readonly Dictionary<string, UiSettingsModel> UiSettings = new();
+
+    protected PluginContext()
     {
         JSInterop.Mode = JSRuntimeMode.Loose;
         var configuration = new ConfigurationBuilder().AddJsonFile(Path.Combine(AppContext.BaseDirectory, "appsettings.json")).Build();
         Services.AddSingleton<IConfiguration>(configuration);
         Services.AddVelranexPlatform();
-        Services.AddSingleton<IReadOnlyDictionary<string, UiSettingsModel>>(new Dictionary<string, UiSettingsModel>
-        {
-            ["CustomOperation"] = uiSettings ?? configuration.GetSection("Velranex:User:UiSettings:CustomOperation").Get<CustomOperationUiSettingsModel>()!
-        });
+        UiSettings["CustomOperation"] = configuration.GetSection("Velranex:User:UiSettings:CustomOperation").Get<CustomOperationUiSettingsModel>()!;
+        Services.AddSingleton<IReadOnlyDictionary<string, UiSettingsModel>>(UiSettings);
         Services.AddSingleton<CustomOperationStore>();
         Services.AddScoped<ICustomOperationService, CustomOperationService>();
         Services.AddLogging(x => x.AddProvider(new ListLoggerProvider(Log)));
@@ -58,6 +62,20 @@ public abstract class PluginContext : BunitContext, IAsyncLifetime
 
             b.CloseComponent();
         }));
+
+    /// <summary>The text field, select or autocomplete input with this label (a required field's label ends with *).</summary>
+    protected static IElement Field(IRenderedComponent<AuthorizedLayout> cut, string label, int index = 0) =>
+        cut.FindAll(".mud-input-control").Where(x => x.QuerySelector("label")?.TextContent.TrimEnd('*') == label)
+           .ElementAt(index).QuerySelector("input, textarea")!;
+
+    /// <summary>The button with this text or title; the dialog's come first.</summary>
+    protected static IElement Button(IRenderedComponent<AuthorizedLayout> cut, string textOrTitle, int index = 0) =>
+        cut.FindAll("button").Where(x => x.TextContent.Trim() == textOrTitle || x.GetAttribute("title") == textOrTitle).ElementAt(index);
+
+    /// <summary>The path of the list's create button's icon.</summary>
+    protected const string CreateIcon = "M19 13h-6v6h-2v-6H5v-2h6V5h2v6h6v2z";
+
+    protected static IReadOnlyList<IElement> Rows(IRenderedComponent<AuthorizedLayout> cut) => cut.FindAll(".mud-table-body tr");
 
     public Task InitializeAsync() => Task.CompletedTask;
 
