@@ -64,12 +64,12 @@ public abstract class PluginContext : BunitContext, IAsyncLifetime
         }));
 
     /// <summary>The text field, select or autocomplete input with this label (a required field's label ends with *).</summary>
-    protected static IElement Field(IRenderedComponent<AuthorizedLayout> cut, string label, int index = 0) =>
+    protected static IElement Field<T>(IRenderedComponent<T> cut, string label, int index = 0) where T : IComponent =>
         cut.FindAll(".mud-input-control").Where(x => x.QuerySelector("label")?.TextContent.TrimEnd('*') == label)
            .ElementAt(index).QuerySelector("input, textarea")!;
 
     /// <summary>The button with this text or title; the dialog's come first.</summary>
-    protected static IElement Button(IRenderedComponent<AuthorizedLayout> cut, string textOrTitle, int index = 0) =>
+    protected static IElement Button<T>(IRenderedComponent<T> cut, string textOrTitle, int index = 0) where T : IComponent =>
         cut.FindAll("button").Where(x => x.TextContent.Trim() == textOrTitle || x.GetAttribute("title") == textOrTitle).ElementAt(index);
 
     /// <summary>The path of the list's create button's icon.</summary>
