@@ -29,6 +29,8 @@ public class ManagerTests : PluginContext
 
         Field(cut, "System action type").Input("SendMail");
         cut.WaitForAssertion(() => Assert.Contains("SendMail", Assert.Single(Rows(cut)).TextContent), TimeSpan.FromSeconds(3));
+        Field(cut, "System action type").Input("None");
+        cut.WaitForAssertion(() => Assert.Empty(Rows(cut)), TimeSpan.FromSeconds(3));
         Field(cut, "System action type").Input(string.Empty);
         cut.WaitForAssertion(() => Assert.Equal(2, Rows(cut).Count), TimeSpan.FromSeconds(3));
     }
