@@ -16,7 +16,7 @@ public class DialogTests : PluginContext
     private const string Schema = """{"Name":"root","Children":[{"Name":"firstName","Label":"First name","Required":true},{"Name":"note","Label":"Note"}]}""";
 
     [Fact]
-    public void Dialog_creates_an_operation_and_edits_it()
+    public async Task Dialog_creates_an_operation_and_edits_it()
     {
         var cut = RenderInLayout<CustomOperationManagerPage>();
         cut.FindAll("button").First(x => x.InnerHtml.Contains(CreateIcon)).Click();
@@ -35,7 +35,7 @@ public class DialogTests : PluginContext
         cut.WaitForAssertion(() => Assert.Single(Rows(cut)));
         Assert.Contains("Created.", cut.Markup);
         Assert.Contains("Administrator", Rows(cut)[0].TextContent);
-        var created = Service.GetById(1).Result!;
+        var created = (await Service.GetById(1))!;
         Assert.Equal(("SendMail", "a@example.org", "admin", "firstName"),
             (created.ActionId, created.ActionParameters!["To"], created.Roles!.Single(), created.FormSchema!.Children![0].Name));
 
@@ -44,13 +44,13 @@ public class DialogTests : PluginContext
         Button(cut, "Save").Click();
 
         cut.WaitForAssertion(() => Assert.Contains("Send mail now", Rows(cut)[0].TextContent));
-        var edited = Service.GetById(1).Result!;
+        var edited = (await Service.GetById(1))!;
         edited.Name = created.Name;
         Assert.Equal(JsonConvert.SerializeObject(created), JsonConvert.SerializeObject(edited));
     }
 
     [Fact]
-    public void Save_with_an_empty_required_field_or_a_broken_schema_shows_the_validation_toast()
+    public async Task Save_with_an_empty_required_field_or_a_broken_schema_shows_the_validation_toast()
     {
         var cut = RenderInLayout<CustomOperationManagerPage>();
         cut.FindAll("button").First(x => x.InnerHtml.Contains(CreateIcon)).Click();
@@ -65,7 +65,7 @@ public class DialogTests : PluginContext
         Button(cut, "Save").Click();
 
         Assert.NotEmpty(cut.FindAll(".mud-dialog"));
-        Assert.Equal(0, Service.GetCount(QueryObject.CreateNew()).Result);
+        Assert.Equal(0, await Service.GetCount(QueryObject.CreateNew()));
     }
 
     [Fact]
@@ -98,7 +98,7 @@ public class DialogTests : PluginContext
         cut.WaitForAssertion(() => Button(cut, "View").Click());
 
         cut.WaitForAssertion(() => Assert.Equal(roles.Take(11).Select(x => x.Name), cut.FindAll(".mud-dialog .mud-chip").Select(x => x.TextContent.Trim()).Take(11)));
-        Assert.Empty(cut.FindAll(".mud-dialog button").Where(x => x.TextContent.Trim() == "Save"));
+        Assert.DoesNotContain(cut.FindAll(".mud-dialog button"), x => x.TextContent.Trim() == "Save");
     }
 
     private sealed class RoleList(List<UserRole> roles) : IUserRoleService

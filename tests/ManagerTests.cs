@@ -36,7 +36,7 @@ public class ManagerTests : PluginContext
     }
 
     [Fact]
-    public void Delete_asks_first_and_cancel_keeps_the_row()
+    public async Task Delete_asks_first_and_cancel_keeps_the_row()
     {
         Create(new Operation { ActionId = "Keep" });
         var cut = RenderInLayout<CustomOperationManagerPage>();
@@ -52,7 +52,7 @@ public class ManagerTests : PluginContext
 
         cut.WaitForAssertion(() => Assert.Empty(Rows(cut)));
         Assert.Contains("Deleted.", cut.Markup);
-        Assert.Equal(0, Service.GetCount(QueryObject.CreateNew()).Result);
+        Assert.Equal(0, await Service.GetCount(QueryObject.CreateNew()));
     }
 
     [Fact]

@@ -40,7 +40,7 @@ public class PageTests : PluginContext
     }
 
     [Fact]
-    public void Missing_redirect_parameters_read_as_empty_and_a_failed_run_does_not_redirect()
+    public async Task Missing_redirect_parameters_read_as_empty_and_a_failed_run_does_not_redirect()
     {
         var onlyUrl = Create(new Operation { ActionId = "Ping", UiActionType = "RedirectToPage", UiActionParameters = new() { ["Url"] = "/index" } });
         var cut = RenderInLayout<CustomOperationPage>(("OperationId", onlyUrl.EntryId));
@@ -52,7 +52,7 @@ public class PageTests : PluginContext
         var removed = Create(new Operation { UiActionType = "RedirectToPage", UiActionParameters = new() { ["Url"] = "/gone" } });
         cut = RenderInLayout<CustomOperationPage>(("OperationId", removed.EntryId));
         cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("button")));
-        Service.Delete(removed.EntryId, Responses.Add).Wait();
+        await Service.Delete(removed.EntryId, Responses.Add);
         Button(cut, "Execute").Click();
 
         cut.WaitForAssertion(() => Assert.Contains($"There is no custom operation {removed.EntryId}.", cut.Markup));
