@@ -13,8 +13,6 @@ namespace Velranex.CustomOperation.Tests;
 
 public class DialogTests : PluginContext
 {
-    private const string Schema = """{"Name":"root","Children":[{"Name":"firstName","Label":"First name","Required":true},{"Name":"note","Label":"Note"}]}""";
-
     [Fact]
     public async Task Dialog_creates_an_operation_and_edits_it()
     {

@@ -11,8 +11,6 @@ namespace Velranex.CustomOperation.Tests;
 
 public class PageTests : PluginContext
 {
-    private const string Schema = """{"Name":"root","Children":[{"Name":"firstName","Label":"First name","Required":true},{"Name":"note","Label":"Note"}]}""";
-
     private string Uri => Services.GetRequiredService<NavigationManager>().Uri;
 
     [Fact]

@@ -72,6 +72,9 @@ public abstract class PluginContext : BunitContext, IAsyncLifetime
     protected static IElement Button<T>(IRenderedComponent<T> cut, string textOrTitle, int index = 0) where T : IComponent =>
         cut.FindAll("button").Where(x => x.TextContent.Trim() == textOrTitle || x.GetAttribute("title") == textOrTitle).ElementAt(index);
 
+    /// <summary>A form schema with a required and an optional field.</summary>
+    protected const string Schema = """{"Name":"root","Children":[{"Name":"firstName","Label":"First name","Required":true},{"Name":"note","Label":"Note"}]}""";
+
     /// <summary>The path of the list's create button's icon.</summary>
     protected const string CreateIcon = "M19 13h-6v6h-2v-6H5v-2h6V5h2v6h6v2z";
 
