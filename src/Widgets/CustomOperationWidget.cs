@@ -37,8 +37,8 @@ namespace Velranex.CustomOperation.Views.Widgets
         /// <inheritdoc />
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
-            // do not render this if no active entry is existing
-            if (entries == null || entries.Count <= 0) 
+            // do not render this if no active entry is existing once loading is done
+            if (!loading && (entries == null || entries.Count <= 0)) 
                 return;
 
             // Sequence numbers are fixed per source position so the renderer can diff frames. They
