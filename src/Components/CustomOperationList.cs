@@ -440,14 +440,14 @@ public class CustomOperationList : UiElement
                 cell.OpenComponent<VelranexIconText>(234);
                 // The same id-or-name fallback is applied to both the included and the excluded
                 // relationship lists.
-                cell.AddAttribute(235, "Value", string.Join(", ", GeRelationshipOrId(context.RelationshipTypeIds, context.RelationshipTypes)));
+                cell.AddAttribute(235, "Value", string.Join(", ", GetRelationshipOrId(context.RelationshipTypeIds, context.RelationshipTypes)));
                 cell.AddAttribute(236, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M3.9 12c0-1.71 1.39-3.1 3.1-3.1h4V7H7c-2.76 0-5 2.24-5 5s2.24 5 5 5h4v-1.9H7c-1.71 0-3.1-1.39-3.1-3.1zM8 13h8v-2H8v2zm9-6h-4v1.9h4c1.71 0 3.1 1.39 3.1 3.1s-1.39 3.1-3.1 3.1h-4V17h4c2.76 0 5-2.24 5-5s-2.24-5-5-5z\"/>");
                 cell.AddAttribute(237, "Title", localization.GetString<CustomOperationLanguageModel>(x => x.Components.CustomOperationManager.RelationshipTypeIds));
                 cell.AddAttribute(238, "HideIfValueNull", true);
                 cell.CloseComponent();
 
                 cell.OpenComponent<VelranexIconText>(240);
-                cell.AddAttribute(241, "Value", string.Join(", ", GeRelationshipOrId(context.NoRelationshipTypeIds, context.NoRelationshipTypes)));
+                cell.AddAttribute(241, "Value", string.Join(", ", GetRelationshipOrId(context.NoRelationshipTypeIds, context.NoRelationshipTypes)));
                 cell.AddAttribute(242, "Icon", "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M17 7h-4v1.9h4c1.71 0 3.1 1.39 3.1 3.1 0 1.43-.98 2.63-2.31 2.98l1.46 1.46C20.88 15.61 22 13.95 22 12c0-2.76-2.24-5-5-5zm-1 4h-2.19l2 2H16zM2 4.27l3.11 3.11C3.29 8.12 2 9.91 2 12c0 2.76 2.24 5 5 5h4v-1.9H7c-1.71 0-3.1-1.39-3.1-3.1 0-1.59 1.21-2.9 2.76-3.07L8.73 11H8v2h2.73L13 15.27V17h1.73l4.01 4L20 19.74 3.27 3 2 4.27z\"/><path d=\"M0 24V0\" fill=\"none\"/>");
                 cell.AddAttribute(243, "Title", localization.GetString<CustomOperationLanguageModel>(x => x.Components.CustomOperationManager.NoRelationshipTypeIds));
                 cell.AddAttribute(244, "HideIfValueNull", true);
@@ -862,7 +862,7 @@ public class CustomOperationList : UiElement
     /// Same fallback for relationship ids. For example, ids [3,7] with only type 3 loaded gives
     /// [name of 3, "7"]. Null ids gives an empty list, and null types gives every id as text.
     /// </summary>
-    private List<string> GeRelationshipOrId(List<int>? ids, List<UserRelationshipType>? types)
+    private List<string> GetRelationshipOrId(List<int>? ids, List<UserRelationshipType>? types)
     {
         if (ids == null)
         {

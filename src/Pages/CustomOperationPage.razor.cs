@@ -71,7 +71,7 @@ public partial class CustomOperationPage : UiElement
             {
                 OperationId = operation.EntryId,
                 FormData    = operation.FormSchema is null ? null : SchemaJsonObjectConverter.CreateInstanceDataFromSchema(operation.FormSchema)
-            }, resposne => DefaultErrorProvider.ShowDefaultSuccessMessage(resposne, popupService))
+            }, response => DefaultErrorProvider.ShowDefaultSuccessMessage(response, popupService))
             .ConfigureAwait(true) && 
             operation.UiActionType is not null && (operation.UiActionType == ACTION_REDIRECT_TO_PAGE)) 
         {
