@@ -37,7 +37,7 @@ public partial class CustomOperationDialog
 	/// null schema rather than a deserialization call; text that is not valid JSON for
 	/// SchemaComponentBase makes DeserializeObject throw.
 	/// </summary>
-	private Converter<SchemaComponentBase> stringJTokenConverter = new ()
+	private Converter<SchemaComponentBase> stringSchemaConverter = new ()
 	                                                               {
 		                                                               SetFunc = value => JsonConvert.SerializeObject(value),
 		                                                               GetFunc = text =>

@@ -771,7 +771,7 @@ public class CustomOperationList : UiElement
 
         if (!string.IsNullOrEmpty(input))
         {
-            filters.AddFilter(nameof(UserRole.Name), input, FilterType.LIKE);
+            filters.AddFilter(nameof(UserRelationshipType.Name), input, FilterType.LIKE);
         }
 
         return await userRelationTypeService.Get(filters);
@@ -785,12 +785,12 @@ public class CustomOperationList : UiElement
     /// Shows the dialog for data, or for a new entry when data is null. The page is reloaded after
     /// it closes, whatever the user did, so saved changes become visible.
     /// </summary>
-    private async Task OpenDialog(Data? data, bool IsEditing = false)
+    private async Task OpenDialog(Data? data, bool isEditable = false)
     {
         await popupService.ShowDialog<CustomOperationDialog>(parameters: new()
         {
             [nameof(CustomOperationDialog.Value)] = data,
-            [nameof(CustomOperationDialog.IsEditable)] = IsEditing
+            [nameof(CustomOperationDialog.IsEditable)] = isEditable
         });
 
         await dataGrid.RefreshPageData();
