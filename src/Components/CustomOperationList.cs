@@ -611,7 +611,7 @@ public class CustomOperationList : UiElement
         builder.CloseComponent();
     }
 
-    #region PrimaryCode
+    #region Properties
     /// <summary>
     /// Picks this component's section out of the UI settings so that the IsOperationAvailable
     /// checks read CustomOperationManager.
@@ -747,7 +747,7 @@ public class CustomOperationList : UiElement
 
     #endregion
 
-    #region DOM
+    #region Search
 
     private async Task<IEnumerable<UserRole>> SearchUserRole(string input)
     {
