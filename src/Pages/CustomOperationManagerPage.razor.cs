@@ -42,16 +42,16 @@ public class CustomOperationManagerPage : UiElement
         CreateUiSettingsSelector<Models.UI.CustomOperationUiSettingsModel>(x => x?.CustomOperationManager);
 
     /// <inheritdoc />
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // check if in current scope (means embedded directly via normal component tree, not via e.g. separate route
         if (RenderInCurrentScope)
         {
             // When rendered in the current scope, the page shows only the operation list with the
             // plugins loaded at initialization.
-            __builder.OpenComponent<CustomOperationList>(0);
-            __builder.AddAttribute(1, "ModelPlugins", modelPlugins);
-            __builder.CloseComponent();
+            builder.OpenComponent<CustomOperationList>(0);
+            builder.AddAttribute(1, "ModelPlugins", modelPlugins);
+            builder.CloseComponent();
 
             // The return keeps the redirect below from running when the list was rendered.
             return;

@@ -35,7 +35,7 @@ namespace Velranex.CustomOperation.Views.Widgets
         private List<Models.CustomOperation> entries;
 
         /// <inheritdoc />
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             // do not render this if no active entry is existing once loading is done
             if (!loading && (entries == null || entries.Count <= 0)) 
@@ -44,17 +44,17 @@ namespace Velranex.CustomOperation.Views.Widgets
             // Sequence numbers are fixed per source position so the renderer can diff frames. They
             // must stay constant and increasing. Inside the loop below, 57–66 repeat for every
             // entry, which is expected.
-            __builder.OpenComponent<MudCard>(0);
-            __builder.AddAttribute(1, "Elevation", 0);
-            __builder.AddAttribute(2, "ChildContent", (RenderFragment)(card =>
+            builder.OpenComponent<MudCard>(0);
+            builder.AddAttribute(1, "Elevation", 0);
+            builder.AddAttribute(2, "ChildContent", (RenderFragment)(card =>
             {
                 // While loading is true, the card holds only the spinner and the navigation
                 // content is skipped for this render.
                 if (loading)
                 {
                     card.OpenComponent<MudStack>(3);
-                    card.AddAttribute(4, "AlignItems", (AlignItems?)AlignItems.Center);
-                    card.AddAttribute(5, "Justify", (Justify?)Justify.Center);
+                    card.AddAttribute(4, "AlignItems", AlignItems.Center);
+                    card.AddAttribute(5, "Justify", Justify.Center);
                     card.AddAttribute(6, "ChildContent", (RenderFragment)(spinnerStack =>
                     {
                         // The indeterminate circle has no progress value and only signals that
@@ -84,7 +84,7 @@ namespace Velranex.CustomOperation.Views.Widgets
                         paper.OpenComponent<MudStack>(17);
                         paper.AddAttribute(18, "Row", true);
                         // Stretch makes the icon column as tall as the navigation list next to it.
-                        paper.AddAttribute(19, "AlignItems", (AlignItems?)AlignItems.Stretch);
+                        paper.AddAttribute(19, "AlignItems", AlignItems.Stretch);
                         paper.AddAttribute(20, "ChildContent", (RenderFragment)(row =>
                         {
                             row.OpenComponent<MudPaper>(21);
@@ -96,8 +96,8 @@ namespace Velranex.CustomOperation.Views.Widgets
                             row.AddAttribute(25, "ChildContent", (RenderFragment)(iconPaper =>
                             {
                                 iconPaper.OpenComponent<MudStack>(26);
-                                iconPaper.AddAttribute(27, "Justify", (Justify?)Justify.Center);
-                                iconPaper.AddAttribute(28, "AlignItems", (AlignItems?)AlignItems.Center);
+                                iconPaper.AddAttribute(27, "Justify", Justify.Center);
+                                iconPaper.AddAttribute(28, "AlignItems", AlignItems.Center);
                                 iconPaper.AddAttribute(29, "ChildContent", (RenderFragment)(iconStack =>
                                 {
                                     iconStack.OpenComponent<MudAvatar>(30);
@@ -184,7 +184,7 @@ namespace Velranex.CustomOperation.Views.Widgets
                 }));
                 card.CloseComponent();
             }));
-            __builder.CloseComponent();
+            builder.CloseComponent();
         }
 
         /// <inheritdoc/>
@@ -197,13 +197,10 @@ namespace Velranex.CustomOperation.Views.Widgets
             //set loading true
             loading = true;
 
-            // use desktop display type
-            UIDisplayType displayType = UIDisplayType.Desktop;
-
             // AddFilter returns the query to use, so its result is assigned back.
             QueryObject query = new QueryObject();
             // Only entries for the desktop display type are requested.
-            query = query.AddFilter("DisplayType", displayType);
+            query = query.AddFilter("DisplayType", UIDisplayType.Desktop);
 
             // load active entries
             entries = await customOperationService.GetOwnRelated(query);
